@@ -103,7 +103,7 @@ namespace RetroInstantMessenger
 
         private static void SetAwayStatus(BuddyListForm buddyListForm, bool away, string message)
         {
-            // Use reflection to call the private SetAwayStatus method
+            // Use reflection to call the public SetAwayStatus method
             if (buddyListForm.InvokeRequired)
             {
                 // Invoke runs the change on the form's UI thread and waits for it.
@@ -117,10 +117,10 @@ namespace RetroInstantMessenger
 
         private static void SetAwayStatusInternal(BuddyListForm buddyListForm, bool away, string message)
         {
-            // Found by name; if the private method is renamed or its (bool, string) signature
+            // Found by name; if the public method is renamed or its (bool, string) signature
             // changes, the call silently does nothing.
             var method = typeof(BuddyListForm).GetMethod("SetAwayStatus",
-                BindingFlags.NonPublic | BindingFlags.Instance);
+                BindingFlags.Public | BindingFlags.Instance);
 
             if (method != null)
             {

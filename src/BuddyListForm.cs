@@ -4,12 +4,8 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using RetroInstantMessenger.Classes;
-using RetroInstantMessenger.Forms;
 using RetroInstantMessenger.Properties;
-using RetroInstantMessenger.Services.Interfaces;
-using RetroInstantMessenger.Utils;
-using static RetroInstantMessenger.Classes.WebSocketManager;
+using static RetroInstantMessenger.WebSocketManager;
 
 namespace RetroInstantMessenger
 {
@@ -718,12 +714,13 @@ namespace RetroInstantMessenger
             return false; // Not found in Buddies group = offline or doesn't exist
         }
         /// <summary>
-        /// Same as UpdateMessageWindowStatus. Only separate windows are reached, not the tabbed
-        /// form.
+        /// Reaches separate windows through UpdateMessageWindowStatus, and the buddy's tab in the
+        /// tabbed form when that form is open.
         /// </summary>
         private void UpdateOpenChatWindows(string buddyName, bool isOnline, string awayMsg = null, bool awayStatus = false)
         {
             UpdateMessageWindowStatus(buddyName, isOnline, awayMsg, awayStatus);
+            Application.OpenForms.OfType<TabbedMessageForm>().FirstOrDefault()?.UpdateBuddyStatus(buddyName, isOnline, awayMsg, awayStatus);
         }
 
         private void UpdateMessageWindowTitle(MessageWindowForm window, string buddyName, bool isOnline)
@@ -1120,7 +1117,7 @@ namespace RetroInstantMessenger
                         // one auto-reply, with HTML stripped, to the sender.
                         try
                         {
-                            string cleanMessage = StripHtmlTags(awayMessage);
+                            string cleanMessage = StripHtmlTags(AwayMessageForm.ProcessAwayMessageVariables(awayMessage, from));
                             WebSocketManager.SendMessageToBuddy(from, cleanMessage);
                             Console.WriteLine($"Sent away message to {from}: {cleanMessage}");
                         }

@@ -34,9 +34,10 @@ namespace RetroInstantMessenger
                         string programFilesX86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
                         
                         // Windows paths are case-insensitive, so both Program Files roots are
-                        // matched by prefix ignoring case.
-                        if (_historyDirectory.StartsWith(programFiles, StringComparison.OrdinalIgnoreCase) ||
-                            _historyDirectory.StartsWith(programFilesX86, StringComparison.OrdinalIgnoreCase))
+                        // matched by prefix ignoring case. A root the system lacks (empty, as
+                        // under Mono) matches no folder.
+                        if ((programFiles.Length > 0 && _historyDirectory.StartsWith(programFiles, StringComparison.OrdinalIgnoreCase)) ||
+                            (programFilesX86.Length > 0 && _historyDirectory.StartsWith(programFilesX86, StringComparison.OrdinalIgnoreCase)))
                         {
                             isProgramFilesPath = true;
                         }

@@ -30,6 +30,11 @@ namespace RetroInstantMessenger
         {
             LoadSoundThemes();
             LoadSettings();
+            // Subscribed after LoadSettings, so only a sound the user chooses is previewed.
+            receiveMessageSoundComboBox.SelectedIndexChanged += receiveMessageSoundComboBox_SelectedIndexChanged;
+            sendMessageSoundComboBox.SelectedIndexChanged += sendMessageSoundComboBox_SelectedIndexChanged;
+            buddyOnlineSoundComboBox.SelectedIndexChanged += buddyOnlineSoundComboBox_SelectedIndexChanged;
+            buddyOfflineSoundComboBox.SelectedIndexChanged += buddyOfflineSoundComboBox_SelectedIndexChanged;
             versionLabel.Text = "Version: " + AppVersion.FullVersion;
             CheckForAvailableUpdate();
             DarkMode.ApplyToForm(this);

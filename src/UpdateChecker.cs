@@ -7,8 +7,9 @@ namespace RetroInstantMessenger
 {
 	public static class UpdateChecker
 	{
-		private const string VERSION_CHECK_URL = "https://updates.example/api/latest-version.json";
-		private const string DOWNLOAD_URL = "https://updates.example/download/RetroIM.msi";
+		private static readonly string UPDATE_SERVER_URL = Environment.GetEnvironmentVariable("RETROIM_UPDATE_URL") ?? "https://updates.example";
+		private static readonly string VERSION_CHECK_URL = UPDATE_SERVER_URL + "/api/latest-version.json";
+		private static readonly string DOWNLOAD_URL = UPDATE_SERVER_URL + "/download/RetroIM.msi";
 
 		public class UpdateInfo
 		{
@@ -103,7 +104,7 @@ namespace RetroInstantMessenger
 				var response = await client.GetAsync(downloadUrl);
 				response.EnsureSuccessStatusCode();
 
-				await using (var fileStream = File.Create(installerPath))
+				using (var fileStream = File.Create(installerPath))
 				{
 					await response.Content.CopyToAsync(fileStream);
 				}

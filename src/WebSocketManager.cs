@@ -21,7 +21,7 @@ namespace RetroInstantMessenger
     public static class WebSocketManager
     {
         private static ClientWebSocket _ws;
-        private const string WebSocketUrl = "wss://chat.service.example/ws";
+        private static readonly string WebSocketUrl = Environment.GetEnvironmentVariable("RETROIM_CHAT_URL") ?? "wss://chat.service.example/ws";
         private static CancellationTokenSource? _cancellationTokenSource;
         /// <summary>
         /// A SemaphoreSlim is used rather than a lock statement because the guarded sections await,
@@ -621,12 +621,13 @@ namespace RetroInstantMessenger
                 Console.WriteLine($"Parsed message of type: {parsedData["type"]?.ToString() ?? parsedData["what"]?.ToString()}");
 
                 // Handle different message types
-                if (parsedData["type"]?.ToString() == "authentication")
+                if (parsedData["type"]?.ToString() is "authentication" or "token_refreshed" or "buddy_list")
                 {
-                    // This is an authentication-related message that should be handled by the registered event handler
-                    Console.WriteLine("HandleReceivedMessage: Processing authentication message");
+                    // A reply that a request is waiting for, handled by the registered event handlers
+                    Console.WriteLine($"HandleReceivedMessage: Processing {parsedData["type"]} message");
                     // Let the MessageReceived event handlers process this message
                     MessageReceived?.Invoke(null, message);
+                    if (parsedData["type"]?.ToString() == "buddy_list") await HandleBuddyListUpdate(parsedData);
                 }
                 // Handle message sent confirmation
                 else if (parsedData["type"]?.ToString() == "message_sent")
