@@ -115,6 +115,9 @@ namespace RetroInstantMessenger.Tests
         /// <summary>Fresh settings and connection, as at a new start of the program.</summary>
         public static void FreshStart()
         {
+            // As LoginForm.SignOut does: disconnect, then reset.
+            var disconnect = WebSocketManager.DisconnectAsync();
+            Ui.WaitFor(() => disconnect.IsCompleted, "the disconnect");
             WebSocketManager.Reset();
             Globals.globalToken = null;
             Globals.globalUsername = null;
@@ -122,6 +125,7 @@ namespace RetroInstantMessenger.Tests
             Settings.Default.CombineIMTabs = false;
             Settings.Default.MuteNotifications = true;
             Settings.Default.AutoAwayEnabled = false;
+            Settings.Default.AutoAwayMinutes = 15;
             Settings.Default.ChatHistoryMode = (int)ChatHistoryMode.Keep;
             Settings.Default.LastAwayMessage = "";
         }
@@ -147,13 +151,14 @@ namespace RetroInstantMessenger.Tests
     {
         private readonly ClientWebSocket socket = new();
         private readonly BlockingCollection<JObject> received = new();
+        private readonly List<JObject> seen = new();
         public string Token { get; private set; }
 
         public static BuddyClient SignOn(string screenName, string password)
         {
             var client = new BuddyClient();
             client.socket.ConnectAsync(new Uri(Environment.GetEnvironmentVariable("RETROIM_CHAT_URL")), CancellationToken.None).Wait();
-            _ = client.ReceiveLoop();
+            _ = Task.Run(client.ReceiveLoop);
             client.Send(new JObject { ["type"] = "authenticate", ["screenname"] = screenName, ["password"] = password });
             client.Token = (string)client.WaitFor(m => (string)m["type"] == "authentication")["token"];
             return client;
@@ -167,19 +172,25 @@ namespace RetroInstantMessenger.Tests
             }
         }
 
-        /// <summary>Waits, pumping the UI thread, for a message that matches; others are passed over.</summary>
+        /// <summary>Waits, pumping the UI thread, for a message that matches; others stay for later waits.</summary>
         public JObject WaitFor(Func<JObject, bool> match, int timeoutMs = 15000)
         {
             var clock = Stopwatch.StartNew();
             while (clock.ElapsedMilliseconds < timeoutMs)
             {
                 Application.DoEvents();
-                if (received.TryTake(out var message, 20) && match(message))
+                while (received.TryTake(out var message, 20))
                 {
-                    return message;
+                    seen.Add(message);
+                }
+                var found = seen.FirstOrDefault(match);
+                if (found != null)
+                {
+                    seen.Remove(found);
+                    return found;
                 }
             }
-            throw new TimeoutException("The buddy got no matching message");
+            throw new TimeoutException("The buddy got no matching message, only: " + string.Join(" ", seen.Select(m => m.ToString(Newtonsoft.Json.Formatting.None))));
         }
 
         private async Task ReceiveLoop()
@@ -193,11 +204,11 @@ namespace RetroInstantMessenger.Tests
                     break;
                 }
                 var message = JObject.Parse(Encoding.UTF8.GetString(buffer, 0, result.Count));
+                received.Add(message);
                 if (message["messageId"] != null && message["type"] == null)
                 {
                     Send(new JObject { ["type"] = "acknowledgement", ["messageId"] = message["messageId"] });
                 }
-                received.Add(message);
             }
         }
 

@@ -1,0 +1,129 @@
+using System.Reflection;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using RetroInstantMessenger.Properties;
+using Xunit;
+
+namespace RetroInstantMessenger.Tests
+{
+    public class AwayTests
+    {
+        private static string Shown(AwayMessageNotification notification) =>
+            string.Join("\n", notification.Controls.OfType<Label>().Select(l => l.Text));
+
+        private static ListBox ReceivedList(AwayMessageNotification notification) =>
+            notification.Controls.OfType<ListBox>().Single();
+
+        private static ToolStripItem ShowAwayNotificationMenuItem(BuddyListForm buddyList) =>
+            ((ToolStripMenuItem)Ui.Find<MenuStrip>(buddyList, "menuStrip1").Items["myRetroIMToolStripMenuItem"])
+                .DropDownItems["showAwayNotificationToolStripMenuItem"];
+
+        [Fact]
+        public void GoingAwayShowsTheNotificationWithTheVariablesExpanded()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                Globals.globalUsername = Accounts.RetroFan;
+                var buddyList = BuddyListForm.GetInstance();
+                buddyList.Show();
+
+                buddyList.SetAwayStatus(true, "<HTML><BODY>Hi %n, back at %t</BODY></HTML>");
+
+                var notification = AwayMessageNotification.GetInstance();
+                Assert.True(notification.Visible);
+                Assert.Contains("Hi RetroFan, back at " + DateTime.Now.ToString("h:"), Shown(notification));
+                Assert.DoesNotContain("%", Shown(notification));
+            });
+        }
+
+        [Fact]
+        public void ClosingTheNotificationHidesItAndReturningClosesIt()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                var buddyList = BuddyListForm.GetInstance();
+                buddyList.Show();
+                buddyList.SetAwayStatus(true, "<HTML><BODY>Out</BODY></HTML>");
+                var notification = AwayMessageNotification.GetInstance();
+
+                notification.Close();
+                Ui.Pump(100);
+
+                Assert.False(notification.IsDisposed);
+                Assert.False(notification.Visible);
+                Assert.True(ShowAwayNotificationMenuItem(buddyList).Available);
+
+                buddyList.SetAwayStatus(false, "");
+                Assert.Null(AwayMessageNotification.GetInstance());
+                Assert.False(ShowAwayNotificationMenuItem(buddyList).Available);
+            });
+        }
+
+        [Fact]
+        public void MessagesWhileAwayAreListedAndAnsweredWithTheExpandedMessage()
+        {
+            Ui.Run(() =>
+            {
+                var buddyList = Accounts.SignOn(Accounts.RetroFan, Accounts.RetroFanPassword);
+                using var buddy = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
+                buddyList.SetAwayStatus(true, "<HTML><BODY>Hi %n, I am out</BODY></HTML>");
+                string text = "ping " + Guid.NewGuid().ToString("N");
+
+                buddy.Send(new JObject
+                {
+                    ["what"] = "message", ["kind"] = "text", ["task"] = "send", ["job"] = "msg_buddy",
+                    ["to"] = Accounts.RetroFan, ["message"] = "<HTML><BODY>" + text + "</BODY></HTML>", ["token"] = buddy.Token
+                });
+
+                var reply = buddy.WaitFor(m => (string)m["task"] == "receive" && (string)m["from"] == Accounts.RetroFan);
+                Assert.Equal("Hi PixelPal, I am out", (string)reply["message"]);
+                var received = ReceivedList(AwayMessageNotification.GetInstance());
+                Ui.WaitFor(() => received.Items.Contains("PixelPal: " + text), "the message in the away notification");
+                Assert.Empty(buddyList.GetAllOpenMessageWindows());
+            });
+        }
+
+        [Fact]
+        public void AutoAwaySetsAwayWhenIdleAndBackAfterInput()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                Settings.Default.AutoAwayEnabled = true;
+                Settings.Default.AutoAwayMinutes = 0;
+                Settings.Default.AutoOnlineAfterActivity = true;
+                var buddyList = BuddyListForm.GetInstance();
+                buddyList.Show();
+                var tick = typeof(ActivityTracker).GetMethod("AutoAwayTimer_Tick", BindingFlags.NonPublic | BindingFlags.Static);
+
+                tick.Invoke(null, new object[] { null, EventArgs.Empty });
+
+                Assert.True(buddyList.IsAway);
+                Assert.Contains("Auto-away due to inactivity", Shown(AwayMessageNotification.GetInstance()));
+
+                // Input less than a minute ago counts as activity.
+                tick.Invoke(null, new object[] { null, EventArgs.Empty });
+                Assert.False(buddyList.IsAway);
+            });
+        }
+
+        [Fact]
+        public void FocusingTheHistoryOfAnImWindowRaisesNoError()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                var window = new MessageWindowForm(Accounts.PixelPal);
+                window.Show();
+                var history = Ui.Find<RichTextBox>(window, "chatRichTextBox");
+
+                history.Focus();
+                Ui.Pump(300);
+
+                Assert.True(history.Focused);
+            });
+        }
+    }
+}

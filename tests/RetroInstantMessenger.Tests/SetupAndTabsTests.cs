@@ -1,0 +1,83 @@
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using RetroInstantMessenger.Properties;
+using Xunit;
+
+namespace RetroInstantMessenger.Tests
+{
+    public class SetupAndTabsTests
+    {
+        [Fact]
+        public void ChoosingASoundPreviewsItWhileOpeningSetupPlaysNothing()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                // Muted, PlaySound says on the console which sound it would have played.
+                Settings.Default.ReceiveMessageSound = "Retro";
+                Settings.Default.SendMessageSound = "None";
+                var console = new StringWriter();
+                var before = Console.Out;
+                Console.SetOut(console);
+                try
+                {
+                    var setup = new SetupForm();
+                    setup.Show();
+                    Ui.Pump(100);
+                    Assert.DoesNotContain("Sound muted", console.ToString());
+
+                    Ui.Find<ComboBox>(setup, "sendMessageSoundComboBox").SelectedItem = "Retro";
+
+                    Assert.Contains("Sound muted: message_sent (Retro)", console.ToString());
+                    Assert.DoesNotContain("message_received", console.ToString());
+                }
+                finally
+                {
+                    Console.SetOut(before);
+                }
+            });
+        }
+
+        [Fact]
+        public void AStatusAlertReachesTheBuddysTabInTheCombinedWindow()
+        {
+            Ui.Run(() =>
+            {
+                var buddyList = Accounts.SignOn(Accounts.RetroFan, Accounts.RetroFanPassword);
+                Settings.Default.CombineIMTabs = true;
+                var buddy = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
+                Ui.WaitFor(() => buddyList.IsBuddyOnline(Accounts.PixelPal), "the buddy to come online");
+                buddyList.OpenMessageWindowForBuddy(Accounts.PixelPal);
+                var tab = TabbedMessageForm.GetInstance().GetMessageWindow(Accounts.PixelPal);
+
+                buddy.Dispose();
+
+                Ui.WaitFor(() => tab.Text.EndsWith("| Offline"), "the tab to show the buddy offline");
+                Assert.Contains("PixelPal has gone offline.", Ui.Find<RichTextBox>(tab, "chatRichTextBox").Text);
+            });
+        }
+
+        [Fact]
+        public void AHistoryFolderChosenInSetupIsStillTheFolderAtTheNextStart()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                string chosen = Path.Combine(Path.GetTempPath(), "chosen-history-" + Guid.NewGuid().ToString("N"));
+                var setup = new SetupForm();
+                setup.Show();
+                Ui.Find<TextBox>(setup, "chatHistoryDirectoryTextBox").Text = chosen;
+                Ui.Find<Button>(setup, "saveButton").PerformClick();
+
+                // The next start: settings read back from disk, the folder resolved afresh.
+                Settings.Default.Reload();
+                typeof(ChatHistoryManager).GetField("_historyDirectory", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                ChatHistoryManager.Initialize();
+
+                Assert.Equal(chosen, ChatHistoryManager.HistoryDirectory);
+                Assert.True(Directory.Exists(chosen));
+            });
+        }
+    }
+}
