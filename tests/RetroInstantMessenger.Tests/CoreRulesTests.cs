@@ -74,6 +74,22 @@ namespace RetroInstantMessenger.Tests
         }
     }
 
+    public class SettingsTests
+    {
+        [Fact]
+        public void SettingsLeftAtTheirDefaultsKeepThemAcrossASaveAndTheNextStart()
+        {
+            Settings.Default.LastUsername = "Dana";
+            Settings.Default.Save();
+            Settings.Default.Reload();
+
+            Assert.Equal("Dana", Settings.Default.LastUsername);
+
+            Assert.Equal("Arial, 10pt", Settings.Default.DefaultMessageFont);
+            Assert.Equal("Black", Settings.Default.DefaultAwayMessageColor);
+        }
+    }
+
     public class LoginFormPreferencesTests
     {
         [Fact]
