@@ -63,8 +63,10 @@ namespace RetroInstantMessenger
             {
                 instance = new AwayMessageNotification();
             }
-            instance.awayMessageLabel.Text = AwayMessageForm.GetPlainTextFromHtml(
-                AwayMessageForm.ProcessAwayMessageVariables(message, Globals.globalUsername));
+            // Expanded after the tags are gone: the away window writes a FONT element per
+            // character, which splits "%n" in its HTML.
+            instance.awayMessageLabel.Text = AwayMessageForm.ProcessAwayMessageVariables(
+                AwayMessageForm.GetPlainTextFromHtml(message), Globals.globalUsername);
             instance.Show();
         }
 

@@ -1114,10 +1114,11 @@ namespace RetroInstantMessenger
                     Task.Run(() =>
                     {
                         // Runs on a thread-pool thread. Every incoming message while away triggers
-                        // one auto-reply, with HTML stripped, to the sender.
+                        // one auto-reply, with HTML stripped and %n, %d and %t expanded (after the
+                        // stripping, which joins the away window's per-character tags), to the sender.
                         try
                         {
-                            string cleanMessage = StripHtmlTags(AwayMessageForm.ProcessAwayMessageVariables(awayMessage, from));
+                            string cleanMessage = AwayMessageForm.ProcessAwayMessageVariables(StripHtmlTags(awayMessage), from);
                             WebSocketManager.SendMessageToBuddy(from, cleanMessage);
                             Console.WriteLine($"Sent away message to {from}: {cleanMessage}");
                         }

@@ -8,6 +8,15 @@ namespace RetroInstantMessenger.Tests
 {
     public class AwayTests
     {
+        /// <summary>The HTML that the away window makes of a message typed into it.</summary>
+        private static string AwayWindowHtml(string typed)
+        {
+            using (var awayWindow = new AwayMessageForm(typed, false))
+            {
+                return awayWindow.AwayMessage;
+            }
+        }
+
         private static string Shown(AwayMessageNotification notification) =>
             string.Join("\n", notification.Controls.OfType<Label>().Select(l => l.Text));
 
@@ -28,7 +37,7 @@ namespace RetroInstantMessenger.Tests
                 var buddyList = BuddyListForm.GetInstance();
                 buddyList.Show();
 
-                buddyList.SetAwayStatus(true, "<HTML><BODY>Hi %n, back at %t</BODY></HTML>");
+                buddyList.SetAwayStatus(true, AwayWindowHtml("Hi %n, back at %t"));
 
                 var notification = AwayMessageNotification.GetInstance();
                 Assert.True(notification.Visible);
@@ -68,7 +77,7 @@ namespace RetroInstantMessenger.Tests
             {
                 var buddyList = Accounts.SignOn(Accounts.RetroFan, Accounts.RetroFanPassword);
                 using var buddy = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
-                buddyList.SetAwayStatus(true, "<HTML><BODY>Hi %n, I am out</BODY></HTML>");
+                buddyList.SetAwayStatus(true, AwayWindowHtml("Hi %n, I am out"));
                 string text = "ping " + Guid.NewGuid().ToString("N");
 
                 buddy.Send(new JObject
