@@ -1114,8 +1114,8 @@ namespace RetroInstantMessenger
                     Task.Run(() =>
                     {
                         // Runs on a thread-pool thread. Every incoming message while away triggers
-                        // one auto-reply, with HTML stripped and %n, %d and %t expanded (after the
-                        // stripping, which joins the away window's per-character tags), to the sender.
+                        // one auto-reply to the sender, with HTML stripped and then %n, %d and %t
+                        // expanded: the away window tags each character, so they are whole only then.
                         try
                         {
                             string cleanMessage = AwayMessageForm.ProcessAwayMessageVariables(StripHtmlTags(awayMessage), from);
