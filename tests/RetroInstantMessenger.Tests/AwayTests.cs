@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Windows.Forms;
-using Newtonsoft.Json.Linq;
 using RetroInstantMessenger.Properties;
 using Xunit;
 
@@ -80,11 +79,7 @@ namespace RetroInstantMessenger.Tests
                 buddyList.SetAwayStatus(true, AwayWindowHtml("Hi %n, I am out"));
                 string text = "ping " + Guid.NewGuid().ToString("N");
 
-                buddy.Send(new JObject
-                {
-                    ["what"] = "message", ["kind"] = "text", ["task"] = "send", ["job"] = "msg_buddy",
-                    ["to"] = Accounts.RetroFan, ["message"] = "<HTML><BODY>" + text + "</BODY></HTML>", ["token"] = buddy.Token
-                });
+                buddy.SendText(Accounts.RetroFan, "<HTML><BODY>" + text + "</BODY></HTML>");
 
                 var reply = buddy.WaitFor(m => (string)m["task"] == "receive" && (string)m["from"] == Accounts.RetroFan);
                 Assert.Equal("Hi PixelPal, I am out", (string)reply["message"]);

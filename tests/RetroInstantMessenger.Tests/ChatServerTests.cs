@@ -12,12 +12,6 @@ namespace RetroInstantMessenger.Tests
     {
         private static string Unique(string text) => text + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        private static JObject TextTo(string to, string message, string token) => new JObject
-        {
-            ["what"] = "message", ["kind"] = "text", ["task"] = "send", ["job"] = "msg_buddy",
-            ["to"] = to, ["message"] = message, ["token"] = token
-        };
-
         private static IEnumerable<string> Nodes(TreeNodeCollection nodes) =>
             nodes.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(Nodes(n.Nodes).Select(c => n.Text + "/" + c)));
 
@@ -59,7 +53,7 @@ namespace RetroInstantMessenger.Tests
                 using var buddy = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
                 string text = Unique("hello");
 
-                buddy.Send(TextTo(Accounts.RetroFan, text, buddy.Token));
+                buddy.SendText(Accounts.RetroFan, text);
 
                 Ui.WaitFor(() => buddyList.GetAllOpenMessageWindows().ContainsKey(Accounts.PixelPal), "the IM window");
                 var history = Ui.Find<RichTextBox>(buddyList.GetAllOpenMessageWindows()[Accounts.PixelPal], "chatRichTextBox");

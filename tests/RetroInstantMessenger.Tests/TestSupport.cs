@@ -172,6 +172,15 @@ namespace RetroInstantMessenger.Tests
             }
         }
 
+        public void SendText(string to, string message)
+        {
+            Send(new JObject
+            {
+                ["what"] = "message", ["kind"] = "text", ["task"] = "send", ["job"] = "msg_buddy",
+                ["to"] = to, ["message"] = message, ["token"] = Token
+            });
+        }
+
         /// <summary>Waits, pumping the UI thread, for a message that matches; others stay for later waits.</summary>
         public JObject WaitFor(Func<JObject, bool> match, int timeoutMs = 15000)
         {
