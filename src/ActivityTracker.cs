@@ -62,6 +62,13 @@ namespace RetroInstantMessenger
                 int autoAwayMinutes = Properties.Settings.Default.AutoAwayMinutes;
                 bool autoOnlineAfterActivity = Properties.Settings.Default.AutoOnlineAfterActivity;
 
+                // The flag describes the current away only: a user who is not away has no
+                // automatic away to undo.
+                if (!buddyListForm.IsAway)
+                {
+                    wasAutoAway = false;
+                }
+
                 // Check if we should go away
                 if (!buddyListForm.IsAway && idleMinutes >= autoAwayMinutes)
                 {

@@ -505,11 +505,8 @@ namespace RetroInstantMessenger
             // Update global data first
             UpdateGlobalBuddyData(buddyName, isOnline, awayMsg, awayStatus);
             
-            // Update both tree views
+            // Update both tree views and any open chat windows
             UpdateBuddyStatusInAllTabs(buddyName, isOnline, awayMsg, awayStatus);
-
-            // Update any open chat windows
-            UpdateMessageWindowStatus(buddyName, isOnline, awayMsg, awayStatus);
             
             Console.WriteLine($"Status update handling completed.");
         }
@@ -1149,9 +1146,9 @@ namespace RetroInstantMessenger
             {
                 // Use the original separate window approach
                 bool isNewWindow = false;
-                // A window created here is registered and titled before the message is appended,
-                // and shown only after. An existing window is restored from minimized and brought
-                // to the front.
+                // A window created here is registered, titled and shown before the message is
+                // appended, so its chat history is loaded first. An existing window is restored
+                // from minimized and brought to the front.
                 if (!openMessageWindows.TryGetValue(from, out MessageWindowForm window) || window.IsDisposed)
                 {
                     window = new MessageWindowForm(from);
@@ -1165,6 +1162,12 @@ namespace RetroInstantMessenger
                     isNewWindow = true;
                 }
 
+                // If it's a new window, show it first, so its history is loaded before the message
+                if (isNewWindow)
+                {
+                    window.Show();
+                }
+
                 // Append message to the window
                 window.AppendMessage(from, message, false);
 
@@ -1172,12 +1175,6 @@ namespace RetroInstantMessenger
                 if (window.WindowState == FormWindowState.Minimized)
                 {
                     window.WindowState = FormWindowState.Normal;
-                }
-
-                // If it's a new window, show it; otherwise, focus it
-                if (isNewWindow)
-                {
-                    window.Show();
                 }
                 window.BringToFront();
             }
@@ -1592,8 +1589,14 @@ namespace RetroInstantMessenger
                 }
             }
             
-            // Close all conversations in the tabbed form to clean up
+            // Close all conversations in the tabbed form to clean up. That also drops each buddy's
+            // window reference, so the windows shown above are registered again after it.
+            var splitWindows = GetAllOpenMessageWindows();
             tabbedForm.CloseAllConversations();
+            foreach (var splitWindow in splitWindows)
+            {
+                openMessageWindows[splitWindow.Key] = splitWindow.Value;
+            }
         }
         
         /// <summary>

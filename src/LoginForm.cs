@@ -535,7 +535,11 @@ namespace RetroInstantMessenger
             // Close all message windows (including IM windows) first
             buddyListForm.CloseAllMessageWindows();
 
-            
+            // End an away state, so the next sign-on starts available
+            if (buddyListForm.IsAway)
+            {
+                buddyListForm.SetAwayStatus(false, "");
+            }
 
             // Hide BuddyListForm instance
             buddyListForm.Hide(); 

@@ -1514,6 +1514,7 @@ namespace RetroInstantMessenger
       // 
       // inputTextBox
       // 
+      inputTextBox.AcceptsReturn = true;
       inputTextBox.AutoCompleteMode = AutoCompleteMode.Append;
       inputTextBox.Location = new Point(12, 258);
       inputTextBox.MaxLength = 10000;

@@ -90,7 +90,7 @@ namespace RetroInstantMessenger.Tests
         }
 
         [Fact]
-        public void AutoAwaySetsAwayWhenIdleAndBackAfterInput()
+        public void AutoAwaySetsAwayWhenIdleAndBackAfterInputButLeavesAnAwaySetByHand()
         {
             Ui.Run(() =>
             {
@@ -110,6 +110,33 @@ namespace RetroInstantMessenger.Tests
                 // Input less than a minute ago counts as activity.
                 tick.Invoke(null, new object[] { null, EventArgs.Empty });
                 Assert.False(buddyList.IsAway);
+
+                // An auto-away ended by hand, then an away set by hand: input leaves that one on.
+                tick.Invoke(null, new object[] { null, EventArgs.Empty });
+                buddyList.SetAwayStatus(false, "");
+                Settings.Default.AutoAwayMinutes = 15;
+                tick.Invoke(null, new object[] { null, EventArgs.Empty });
+                buddyList.SetAwayStatus(true, "<HTML><BODY>Lunch</BODY></HTML>");
+                tick.Invoke(null, new object[] { null, EventArgs.Empty });
+                Assert.True(buddyList.IsAway);
+            });
+        }
+
+        [Fact]
+        public void SigningOffWhileAwayStartsTheNextSessionAvailable()
+        {
+            Ui.Run(() =>
+            {
+                var buddyList = Accounts.SignOn(Accounts.RetroFan, Accounts.RetroFanPassword);
+                buddyList.SetAwayStatus(true, "<HTML><BODY>Out</BODY></HTML>");
+
+                var signOut = LoginForm.SignOut();
+                Ui.WaitFor(() => signOut.IsCompleted, "the sign-off");
+                Assert.Same(buddyList, Accounts.SignOn(Accounts.RetroFan, Accounts.RetroFanPassword));
+
+                Assert.False(buddyList.IsAway);
+                Assert.Equal("Retro IM - Buddy List", buddyList.Text);
+                Assert.Null(AwayMessageNotification.GetInstance());
             });
         }
 

@@ -58,7 +58,38 @@ namespace RetroInstantMessenger.Tests
                 Ui.WaitFor(() => buddyList.GetAllOpenMessageWindows().ContainsKey(Accounts.PixelPal), "the IM window");
                 var history = Ui.Find<RichTextBox>(buddyList.GetAllOpenMessageWindows()[Accounts.PixelPal], "chatRichTextBox");
                 Ui.WaitFor(() => history.Text.Contains("PixelPal: " + text), "the message in the IM window");
-                Assert.Contains(ChatHistoryManager.LoadHistory(Accounts.PixelPal), line => line.EndsWith("<< " + text));
+                // Once, below the history and the line that starts the conversation.
+                Assert.Equal(history.Text.IndexOf(text), history.Text.LastIndexOf(text));
+                Assert.True(history.Text.IndexOf("Starting conversation with PixelPal") < history.Text.IndexOf(text));
+                Assert.Single(ChatHistoryManager.LoadHistory(Accounts.PixelPal), line => line.EndsWith("<< " + text));
+            });
+        }
+
+        [Fact]
+        public void EachStatusChangeOfTheBuddyIsPostedOnceInTheOpenImWindow()
+        {
+            Ui.Run(() =>
+            {
+                var buddyList = Accounts.SignOn(Accounts.RetroFan, Accounts.RetroFanPassword);
+                var buddy = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
+                Ui.WaitFor(() => buddyList.IsBuddyOnline(Accounts.PixelPal), "the buddy to come online");
+                buddyList.OpenMessageWindowForBuddy(Accounts.PixelPal);
+                var history = Ui.Find<RichTextBox>(buddyList.GetAllOpenMessageWindows()[Accounts.PixelPal], "chatRichTextBox");
+                int Count(string line) => history.Text.Split('\n').Count(l => l.Contains("*** " + line + " ***"));
+
+                buddy.Send(new JObject { ["what"] = "away_status", ["away"] = true, ["message"] = "Out", ["token"] = buddy.Token });
+                Ui.WaitFor(() => Count("PixelPal is away: Out") > 0, "the away line");
+                buddy.Send(new JObject { ["what"] = "away_status", ["away"] = false, ["token"] = buddy.Token });
+                Ui.WaitFor(() => Count("PixelPal is no longer away.") > 0, "the return line");
+                buddy.Dispose();
+                Ui.WaitFor(() => Count("PixelPal has gone offline.") > 0, "the offline line");
+                using var again = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
+                Ui.WaitFor(() => Count("PixelPal is now online.") > 0, "the online line");
+                Ui.Pump(300);
+
+                Assert.Equal(1, Count("PixelPal is away: Out"));
+                Assert.Equal(1, Count("PixelPal is no longer away."));
+                Assert.Equal(1, Count("PixelPal is now online."));
             });
         }
 

@@ -59,6 +59,50 @@ namespace RetroInstantMessenger.Tests
         }
 
         [Fact]
+        public void TurningCombinedTabsOffKeepsEachSplitWindowForTheNextMessage()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                Settings.Default.CombineIMTabs = true;
+                var buddyList = BuddyListForm.GetInstance();
+                buddyList.Show();
+                buddyList.OpenMessageWindowForBuddy(Accounts.PixelPal);
+                var setup = new SetupForm();
+                setup.Show();
+                Ui.Find<CheckBox>(setup, "combineIMTabsCheckBox").Checked = false;
+                Ui.Find<Button>(setup, "saveButton").PerformClick();
+
+                var window = buddyList.GetOpenMessageWindow(Accounts.PixelPal);
+                Assert.NotNull(window);
+                buddyList.ReceiveMessage(Accounts.PixelPal, "<HTML><BODY>after the split</BODY></HTML>");
+                Assert.Same(window, Application.OpenForms.OfType<MessageWindowForm>().Single(f => f.TopLevel && f.Visible));
+            });
+        }
+
+        [Fact]
+        public void EnterReachesTheImInputBoxInsteadOfTheSendButton()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                Settings.Default.SendMessageKey = "SHIFT+Enter";
+                var window = new MessageWindowForm(Accounts.PixelPal);
+                window.Show();
+                var input = Ui.Find<TextBox>(window, "inputTextBox");
+                input.Text = "line one";
+                input.Focus();
+
+                // A key goes through PreProcessMessage first, where the form's default button may take it.
+                const int WM_KEYDOWN = 0x0100;
+                var enter = Message.Create(input.Handle, WM_KEYDOWN, (IntPtr)Keys.Enter, IntPtr.Zero);
+
+                Assert.False(input.PreProcessMessage(ref enter));
+                Assert.Equal("line one", input.Text);
+            });
+        }
+
+        [Fact]
         public void AHistoryFolderChosenInSetupIsStillTheFolderAtTheNextStart()
         {
             Ui.Run(() =>

@@ -123,6 +123,7 @@ namespace RetroInstantMessenger.Tests
             Globals.globalUsername = null;
             Globals.PendingBuddyListUpdate = null;
             Settings.Default.CombineIMTabs = false;
+            Settings.Default.SendMessageKey = "Enter";
             Settings.Default.MuteNotifications = true;
             Settings.Default.AutoAwayEnabled = false;
             Settings.Default.AutoAwayMinutes = 15;
