@@ -1145,7 +1145,6 @@ namespace RetroInstantMessenger
             else
             {
                 // Use the original separate window approach
-                bool isNewWindow = false;
                 // A window created here is registered, titled and shown before the message is
                 // appended, so its chat history is loaded first. An existing window is restored
                 // from minimized and brought to the front.
@@ -1159,12 +1158,6 @@ namespace RetroInstantMessenger
                     bool isOnline = IsBuddyOnline(from);
                     window.Text = $"{from} - {(isOnline ? "Online" : "Offline")}";
 
-                    isNewWindow = true;
-                }
-
-                // If it's a new window, show it first, so its history is loaded before the message
-                if (isNewWindow)
-                {
                     window.Show();
                 }
 
