@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
@@ -331,7 +332,7 @@ namespace RetroInstantMessenger
                     // The family name is written unquoted, and ParseFontFromStyle reads it up to
                     // the next ';'.
                     fontAttrs += "font-family: " + font.FontFamily.Name + "; ";
-                    fontAttrs += $"font-size: {font.Size}pt; ";
+                    fontAttrs += $"font-size: {font.Size.ToString(CultureInfo.InvariantCulture)}pt; ";
 
                     // Only add color if it's not black
                     if (textColor != Color.Black)
@@ -501,7 +502,7 @@ namespace RetroInstantMessenger
                 // Parse font-size
                 Match fontSizeMatch = Regex.Match(style, @"font-size:\s*([0-9.]+)pt");
                 if (fontSizeMatch.Success)
-                    float.TryParse(fontSizeMatch.Groups[1].Value, out fontSize);
+                    float.TryParse(fontSizeMatch.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fontSize);
 
                 // Check for bold, italic, underline
                 if (style.Contains("font-weight: bold"))
@@ -637,12 +638,7 @@ namespace RetroInstantMessenger
 
         private void InsertVariableAtCursor(string variable)
         {
-            int cursorPosition = awayMessageRichTextBox.SelectionStart;
-            string currentText = awayMessageRichTextBox.Text;
-            string newText = currentText.Insert(cursorPosition, variable);
-
-            awayMessageRichTextBox.Text = newText;
-            awayMessageRichTextBox.SelectionStart = cursorPosition + variable.Length;
+            awayMessageRichTextBox.SelectedText = variable;
             awayMessageRichTextBox.Focus();
         }
 
@@ -684,14 +680,14 @@ namespace RetroInstantMessenger
             string plainText = htmlMessage
                 .Replace("<HTML><BODY>", "")
                 .Replace("</BODY></HTML>", "")
-                .Replace("<BR>", "\n")
+                .Replace("<BR>", "\n");
+
+            // Remove other HTML tags
+            plainText = Regex.Replace(plainText, @"<[^>]*>", "")
                 .Replace("&lt;", "<")
                 .Replace("&gt;", ">")
                 .Replace("&amp;", "&")
                 .Replace("&quot;", "\"");
-
-            // Remove other HTML tags
-            plainText = Regex.Replace(plainText, @"<[^>]*>", "");
 
             return plainText;
         }

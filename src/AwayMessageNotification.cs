@@ -25,7 +25,7 @@ namespace RetroInstantMessenger
 
         private void InitializeComponent()
         {
-            awayMessageLabel = new Label { Location = new Point(12, 12), Size = new Size(296, 60) };
+            awayMessageLabel = new Label { Location = new Point(12, 12), Size = new Size(296, 60), UseMnemonic = false };
             var receivedLabel = new Label { Text = "Messages received while away:", Location = new Point(12, 78), AutoSize = true };
             receivedMessagesListBox = new ListBox { Location = new Point(12, 98), Size = new Size(296, 121), HorizontalScrollbar = true };
             disableSoundsCheckBox = new CheckBox { Text = "Disable sounds", Location = new Point(12, 228), AutoSize = true };

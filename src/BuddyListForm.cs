@@ -989,6 +989,7 @@ namespace RetroInstantMessenger
                 }
                 else
                 {
+                    window.Show(); // A window hidden by grouping into tabs is shown again
                     window.Focus(); // Focus on the existing window
                 }
             }
@@ -1104,15 +1105,17 @@ namespace RetroInstantMessenger
                     SoundPlayer.PlaySound("message_received", Properties.Settings.Default.ReceiveMessageSound);
                 }
                 
-                // Automatically send away message in response
-                if (!string.IsNullOrEmpty(awayMessage))
+                // Automatically send away message in response, but not to a buddy who is away too,
+                // whose message may be its own auto-reply
+                if (!string.IsNullOrEmpty(awayMessage) && GetBuddyByScreenname(from)?.AwayStatus != true)
                 {
                     // Send away message in background to avoid blocking UI
                     Task.Run(() =>
                     {
-                        // Runs on a thread-pool thread. Every incoming message while away triggers
-                        // one auto-reply to the sender, with HTML stripped and then %n, %d and %t
-                        // expanded: the away window tags each character, so they are whole only then.
+                        // Runs on a thread-pool thread. Every incoming message while away, from a
+                        // buddy who is not away, triggers one auto-reply to the sender, with HTML
+                        // stripped and then %n, %d and %t expanded: the away window tags each
+                        // character, so they are whole only then.
                         try
                         {
                             string cleanMessage = AwayMessageForm.ProcessAwayMessageVariables(StripHtmlTags(awayMessage), from);
@@ -1147,7 +1150,7 @@ namespace RetroInstantMessenger
                 // Use the original separate window approach
                 // A window created here is registered, titled and shown before the message is
                 // appended, so its chat history is loaded first. An existing window is restored
-                // from minimized and brought to the front.
+                // from minimized, shown if hidden and brought to the front.
                 if (!openMessageWindows.TryGetValue(from, out MessageWindowForm window) || window.IsDisposed)
                 {
                     window = new MessageWindowForm(from);
@@ -1169,6 +1172,7 @@ namespace RetroInstantMessenger
                 {
                     window.WindowState = FormWindowState.Normal;
                 }
+                window.Show();
                 window.BringToFront();
             }
 
@@ -1635,8 +1639,9 @@ namespace RetroInstantMessenger
                     textContent = html.Substring(bodyStart, bodyEnd - bodyStart);
                 }
                 
-                // Remove inner HTML tags and clean up whitespace
-                string cleanText = System.Text.RegularExpressions.Regex.Replace(textContent, "<[^>]*>", string.Empty);
+                // Remove inner HTML tags, decode the entities that escape the text and clean up
+                // whitespace
+                string cleanText = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(textContent, "<[^>]*>", string.Empty));
                 // Collapses runs of whitespace, newlines included, to one space. For example,
                 // "Hi\n  there" becomes "Hi there".
                 cleanText = System.Text.RegularExpressions.Regex.Replace(cleanText, @"\s+", " ").Trim();
@@ -1696,7 +1701,7 @@ namespace RetroInstantMessenger
         {
             Graphics g = e.Graphics;
             TabPage page = tabControl.TabPages[e.Index];
-            StringFormat format = new StringFormat();
+            using StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 
@@ -1704,26 +1709,26 @@ namespace RetroInstantMessenger
             {
                 if (DarkMode.IsEnabled)
                 {
-                    g.FillRectangle(new SolidBrush(DarkMode.DarkTabSelectedBackColor), e.Bounds);
-                    g.DrawString(page.Text, new Font(page.Font, FontStyle.Bold), new SolidBrush(DarkMode.DarkTabSelectedForeColor), e.Bounds, format);
+                    using (var brush = new SolidBrush(DarkMode.DarkTabSelectedBackColor)) g.FillRectangle(brush, e.Bounds);
+                    using (var font = new Font(page.Font, FontStyle.Bold)) using (var brush = new SolidBrush(DarkMode.DarkTabSelectedForeColor)) g.DrawString(page.Text, font, brush, e.Bounds, format);
                     return;
                 }
 
                 g.FillRectangle(Brushes.White, e.Bounds);
                 g.DrawRectangle(Pens.Black, new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width - 1, e.Bounds.Height - 1));
-                g.DrawString(page.Text, new Font(page.Font, FontStyle.Bold), Brushes.Black, e.Bounds, format);
+                using (var font = new Font(page.Font, FontStyle.Bold)) g.DrawString(page.Text, font, Brushes.Black, e.Bounds, format);
                 return;
             }
 
             if (DarkMode.IsEnabled)
             {
-                g.FillRectangle(new SolidBrush(DarkMode.DarkTabUnselectedBackColor), e.Bounds);
-                g.DrawString(page.Text, new Font(page.Font, FontStyle.Regular), new SolidBrush(DarkMode.DarkTabUnselectedForeColor), e.Bounds, format);
+                using (var brush = new SolidBrush(DarkMode.DarkTabUnselectedBackColor)) g.FillRectangle(brush, e.Bounds);
+                using (var font = new Font(page.Font, FontStyle.Regular)) using (var brush = new SolidBrush(DarkMode.DarkTabUnselectedForeColor)) g.DrawString(page.Text, font, brush, e.Bounds, format);
                 return;
             }
 
-            g.FillRectangle(new SolidBrush(page.BackColor), e.Bounds);
-            g.DrawString(page.Text, new Font(page.Font, FontStyle.Regular), Brushes.Black, e.Bounds, format);
+            using (var brush = new SolidBrush(page.BackColor)) g.FillRectangle(brush, e.Bounds);
+            using (var font = new Font(page.Font, FontStyle.Regular)) g.DrawString(page.Text, font, Brushes.Black, e.Bounds, format);
         }
 
         protected override void Dispose(bool disposing)

@@ -313,6 +313,12 @@ namespace RetroInstantMessenger
                         groupBox.ForeColor = LightForeColor;
                         break;
 
+                    case MenuStrip menuStrip:
+                        menuStrip.BackColor = LightBackColor;
+                        menuStrip.ForeColor = LightForeColor;
+                        menuStrip.RenderMode = ToolStripRenderMode.ManagerRenderMode;
+                        break;
+
                     default:
                         // Unlike the dark branch, this resets every control not listed above,
                         // including ones with custom colours.
@@ -453,7 +459,7 @@ namespace RetroInstantMessenger
                 }
 
                 // Draw tab text
-                var stringFormat = new StringFormat
+                using var stringFormat = new StringFormat
                 {
                     Alignment = StringAlignment.Center,
                     LineAlignment = StringAlignment.Center

@@ -413,6 +413,9 @@ namespace RetroInstantMessenger
         {
             Console.WriteLine("System has resumed from sleep");
 
+            // Signed out: the sign-on window is all there is to show
+            if (string.IsNullOrEmpty(Globals.globalToken)) return;
+
             if (Globals.NotifyIcon == null)
             {
                 // Notify icon is null, perhaps need to recreate it

@@ -19,6 +19,7 @@ namespace RetroInstantMessenger
     private const int CASCADE_STEP = 25; // Amount to offset each new window
     private readonly Timer ctrlBackspaceTimer;
     private bool buddyIsOnline;
+    private bool buddyIsAway;
     private readonly Timer typingTimer;
     private bool isTyping;
     private bool buddyIsTyping;
@@ -44,6 +45,7 @@ namespace RetroInstantMessenger
       // From here on, the stripped name is the key for saved positions, chat history, the title
       // and typing-indicator matching.
       this.buddyIsOnline = IsBuddyOnline(this.buddyName);
+      this.buddyIsAway = GetBuddyInfo(this.buddyName)?.AwayStatus ?? false;
       UpdateWindowTitle();
 
       // Setup RichTextBox for HTML display
@@ -61,7 +63,7 @@ namespace RetroInstantMessenger
       inputTextBox.KeyPress += new KeyPressEventHandler(this.inputTextBox_KeyPress);
       inputTextBox.KeyUp += new KeyEventHandler(this.inputTextBox_KeyUp);
       inputTextBox.TextChanged += new EventHandler(this.inputTextBox_TextChanged);
-      // 50 ms is the repeat rate for a held Ctrl+Backspace.
+      // 50 ms is the repeat rate for a held Ctrl+Backspace, once its first wait is over.
       ctrlBackspaceTimer = new Timer { Interval = 50 };
       ctrlBackspaceTimer.Tick += new EventHandler(this.CtrlBackspaceTimer_Tick);
       
@@ -242,6 +244,7 @@ namespace RetroInstantMessenger
         }
       };
       caretTimer.Start();
+      FormClosed += (s, e) => caretTimer.Dispose();
 
       // Update button styles for dark mode
       UpdateButtonStyles();
@@ -315,12 +318,14 @@ namespace RetroInstantMessenger
 
       bool wasOnline = buddyIsOnline;
       buddyIsOnline = isOnline;
+      bool wasAway = buddyIsAway;
+      buddyIsAway = isOnline && awayStatus;
       UpdateWindowTitle();
       UpdateStatusLabel(); // Update the status label when buddy status changes
 
-      // The online/offline line is posted only on a change. The away lines below don't check for a
-      // change. Each call with awayStatus true posts one, and each call where the buddy was and
-      // stays online with awayStatus false posts "no longer away".
+      // The online/offline line is posted only on a change. The away line below doesn't check for a
+      // change: each call with awayStatus true posts one. "No longer away" is posted only when the
+      // buddy was away and stays online.
       if (wasOnline != isOnline)
       {
         string statusMessage = isOnline ? $"{buddyName} is now online." : $"{buddyName} has gone offline.";
@@ -342,7 +347,7 @@ namespace RetroInstantMessenger
           AppendSystemMessage($"{buddyName} is away");
         }
       }
-      else if (isOnline && wasOnline && !awayStatus)
+      else if (isOnline && wasOnline && !awayStatus && wasAway)
       {
         // Away status changed from away to back
         AppendSystemMessage($"{buddyName} is no longer away.");
@@ -798,7 +803,9 @@ namespace RetroInstantMessenger
             e.SuppressKeyPress = true;
 
             DeletePreviousWord();
-            // Keeps deleting a word every 50 ms while Ctrl is held. KeyUp of either key stops it.
+            // Keeps deleting a word every 50 ms while Ctrl is held, after a first wait of 500 ms,
+            // as a held key repeats, so a tap deletes one word. KeyUp of either key stops it.
+            ctrlBackspaceTimer.Interval = 500;
             ctrlBackspaceTimer.Start();
           }
           break;
@@ -849,6 +856,7 @@ namespace RetroInstantMessenger
       // Continue deleting words while holding Control + BackSpace
       if (Control.ModifierKeys == Keys.Control)
       {
+        ctrlBackspaceTimer.Interval = 50;
         DeletePreviousWord();
       }
       else
@@ -1054,8 +1062,8 @@ namespace RetroInstantMessenger
     
     private string StripHtmlTags(string html)
     {
-      // Simple regex to remove HTML tags
-      return Regex.Replace(html, @"<[^>]*>", string.Empty);
+      // Simple regex to remove HTML tags, then decode the entities that escape the text
+      return System.Net.WebUtility.HtmlDecode(Regex.Replace(html, @"<[^>]*>", string.Empty));
     }
     
     /// <summary>
@@ -1396,16 +1404,15 @@ namespace RetroInstantMessenger
 
     private void UpdateTypingIndicatorDisplay()
     {
-      // Update window title to show typing status
-      UpdateWindowTitle();
-      
-      // Update the status label on the UI (always update, even for empty string to clear typing indicator)
+      // Update window title to show typing status, and the status label on the UI (always
+      // update, even for empty string to clear typing indicator)
       if (this.InvokeRequired)
       {
-        this.Invoke(new Action(() => UpdateStatusLabel()));
+        this.Invoke(new Action(() => { UpdateWindowTitle(); UpdateStatusLabel(); }));
       }
       else
       {
+        UpdateWindowTitle();
         UpdateStatusLabel();
       }
     }

@@ -193,11 +193,10 @@ namespace RetroInstantMessenger
                     this.Text = "Retro IM - Multi IM";
                 }
 
-                // Hide if no more tabs instead of closing
+                // Close when no tabs are left; the instance is recreated when needed
                 if (messageTabControl.TabPages.Count == 0)
                 {
-                    this.Hide();
-                    instance = null; // Clear the instance so it can be recreated when needed
+                    this.Close();
                 }
             }
         }
@@ -281,7 +280,7 @@ namespace RetroInstantMessenger
 
             using (var textBrush = new SolidBrush(foreColor))
             {
-                StringFormat sf = new StringFormat
+                using StringFormat sf = new StringFormat
                 {
                     Alignment = StringAlignment.Near,
                     LineAlignment = StringAlignment.Center
@@ -293,7 +292,7 @@ namespace RetroInstantMessenger
             Rectangle closeRect = new Rectangle(e.Bounds.Right - 16, e.Bounds.Y + 4, 12, 12);
             using (var closeBrush = new SolidBrush(foreColor))
             {
-                StringFormat closeSf = new StringFormat
+                using StringFormat closeSf = new StringFormat
                 {
                     Alignment = StringAlignment.Center,
                     LineAlignment = StringAlignment.Center
@@ -355,15 +354,10 @@ namespace RetroInstantMessenger
         {
             if (e.CloseReason == CloseReason.UserClosing)
             {
-                e.Cancel = true;
                 CloseAllConversations();
-                this.Hide();
                 instance = null; // Clear the instance so it can be recreated when needed
             }
-            else
-            {
-                base.OnFormClosing(e);
-            }
+            base.OnFormClosing(e);
         }
 
         public static TabbedMessageForm GetInstance()

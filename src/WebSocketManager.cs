@@ -29,6 +29,11 @@ namespace RetroInstantMessenger
         /// Reset; FastExit does not take it.
         /// </summary>
         private static readonly SemaphoreSlim _connectionLock = new(1, 1);
+        /// <summary>
+        /// A WebSocket allows one send at a time; the send loop, the receive loop's
+        /// acknowledgements and the callers' direct sends take turns through this.
+        /// </summary>
+        private static readonly SemaphoreSlim _sendLock = new(1, 1);
         private static readonly ConcurrentQueue<string> _messageQueue = new();
         /// <summary>
         /// This is an auto-reset event, so one wait consumes one Set. ProcessMessages relies on
@@ -558,6 +563,7 @@ namespace RetroInstantMessenger
                 return;
             }
 
+            await _sendLock.WaitAsync();
             try
             {
                 var bytesToSend = new ArraySegment<byte>(Encoding.UTF8.GetBytes(message));
@@ -567,6 +573,10 @@ namespace RetroInstantMessenger
             catch (Exception ex)
             {
                 Console.WriteLine($"Error sending message: {ex.Message}");
+            }
+            finally
+            {
+                _sendLock.Release();
             }
         }
 

@@ -1,5 +1,9 @@
+using System.Drawing;
+using System.Globalization;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using RetroInstantMessenger.Properties;
 using Xunit;
 
@@ -76,16 +80,61 @@ namespace RetroInstantMessenger.Tests
             {
                 var buddyList = Accounts.SignOn(Accounts.RetroFan, Accounts.RetroFanPassword);
                 using var buddy = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
-                buddyList.SetAwayStatus(true, AwayWindowHtml("Hi %n, I am out"));
+                buddyList.SetAwayStatus(true, AwayWindowHtml("Hi %n, I am out & about"));
                 string text = "ping " + Guid.NewGuid().ToString("N");
 
                 buddy.SendText(Accounts.RetroFan, "<HTML><BODY>" + text + "</BODY></HTML>");
 
                 var reply = buddy.WaitFor(m => (string)m["task"] == "receive" && (string)m["from"] == Accounts.RetroFan);
-                Assert.Equal("Hi PixelPal, I am out", (string)reply["message"]);
+                Assert.Equal("Hi PixelPal, I am out & about", (string)reply["message"]);
                 var received = ReceivedList(AwayMessageNotification.GetInstance());
                 Ui.WaitFor(() => received.Items.Contains("PixelPal: " + text), "the message in the away notification");
                 Assert.Empty(buddyList.GetAllOpenMessageWindows());
+
+                // A buddy who is away too gets no answer: its message may be its own auto-reply.
+                buddy.Send(new JObject { ["what"] = "away_status", ["away"] = true, ["message"] = "Out", ["token"] = buddy.Token });
+                Ui.WaitFor(() => buddyList.GetBuddyByScreenname(Accounts.PixelPal)?.AwayStatus == true, "the buddy's away status");
+                buddy.SendText(Accounts.RetroFan, "Out");
+                Ui.WaitFor(() => received.Items.Count == 2, "the second message in the away notification");
+                Assert.Throws<TimeoutException>(() => buddy.WaitFor(m => (string)m["task"] == "receive", 1500));
+            });
+        }
+
+        [Fact]
+        public void TheAwayWindowKeepsFormattingAroundAnInsertAndSizesUnderACommaCulture()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    string html;
+                    using (var awayWindow = new AwayMessageForm("Back soon", false))
+                    {
+                        awayWindow.Show();
+                        var box = Ui.Find<RichTextBox>(awayWindow, "awayMessageRichTextBox");
+                        box.Select(0, 4);
+                        box.SelectionFont = new Font(box.Font.FontFamily, 10.5f, FontStyle.Bold);
+                        box.Select(5, 4);
+                        Ui.Find<Button>(awayWindow, "linkButton").PerformClick();
+                        html = awayWindow.AwayMessage;
+                    }
+
+                    using (var reopened = new AwayMessageForm(html, false))
+                    {
+                        var box = Ui.Find<RichTextBox>(reopened, "awayMessageRichTextBox");
+                        Assert.Equal("Back http://", box.Text);
+                        box.Select(0, 1);
+                        Assert.Equal(10.5f, box.SelectionFont.Size);
+                        Assert.True(box.SelectionFont.Bold);
+                    }
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
             });
         }
 

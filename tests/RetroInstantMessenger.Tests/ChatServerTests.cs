@@ -45,6 +45,25 @@ namespace RetroInstantMessenger.Tests
         }
 
         [Fact]
+        public void WakingFromSleepAfterSigningOffBringsBackNoBuddyListOrTrayIcon()
+        {
+            Ui.Run(() =>
+            {
+                var buddyList = Accounts.SignOn(Accounts.RetroFan, Accounts.RetroFanPassword);
+                var signOut = LoginForm.SignOut();
+                Ui.WaitFor(() => signOut.IsCompleted, "the sign-off");
+                var login = LoginForm.GetInstance();
+                const int WM_POWERBROADCAST = 0x0218, PBT_APMRESUMESUSPEND = 0x0007;
+                var resume = Message.Create(login.Handle, WM_POWERBROADCAST, (IntPtr)PBT_APMRESUMESUSPEND, IntPtr.Zero);
+
+                typeof(LoginForm).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(login, new object[] { resume });
+
+                Assert.False(buddyList.Visible);
+                Assert.Null(Globals.NotifyIcon);
+            });
+        }
+
+        [Fact]
         public void AReceivedMessageOpensAnImWindowAndIsKeptInHistory()
         {
             Ui.Run(() =>
@@ -102,15 +121,17 @@ namespace RetroInstantMessenger.Tests
                 using var buddy = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
                 buddyList.OpenMessageWindowForBuddy(Accounts.PixelPal);
                 var window = buddyList.GetAllOpenMessageWindows()[Accounts.PixelPal];
-                string text = Unique("typed");
+                string id = Unique("typed"), text = id + " it's <b> & \"co\"";
 
                 Ui.Find<TextBox>(window, "inputTextBox").Text = text;
                 Ui.Find<Button>(window, "sendButton").PerformClick();
 
                 var typing = buddy.WaitFor(m => (string)m["what"] == "typing_indicator");
                 Assert.Equal(Accounts.RetroFan, (string)typing["from"]);
-                var message = buddy.WaitFor(m => (string)m["task"] == "receive" && ((string)m["message"]).Contains(text));
+                var message = buddy.WaitFor(m => (string)m["task"] == "receive" && ((string)m["message"]).Contains(id));
                 Assert.Equal(Accounts.RetroFan, (string)message["from"]);
+                // Shown as typed: the entities that escape it in the HTML are decoded for display.
+                Assert.Contains("RetroFan: " + text, Ui.Find<RichTextBox>(window, "chatRichTextBox").Text);
             });
         }
 

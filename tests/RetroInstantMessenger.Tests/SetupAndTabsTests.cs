@@ -48,6 +48,11 @@ namespace RetroInstantMessenger.Tests
                 Settings.Default.CombineIMTabs = true;
                 var buddy = BuddyClient.SignOn(Accounts.PixelPal, Accounts.PixelPalPassword);
                 Ui.WaitFor(() => buddyList.IsBuddyOnline(Accounts.PixelPal), "the buddy to come online");
+                // Also after the window that an earlier conversation had was closed with its last tab.
+                buddyList.OpenMessageWindowForBuddy(Accounts.PixelPal);
+                var firstTab = TabbedMessageForm.GetInstance().GetMessageWindow(Accounts.PixelPal);
+                firstTab.Parent.Parent.Focus(); // as a click on the tab's close box does
+                TabbedMessageForm.GetInstance().CloseConversation(Accounts.PixelPal);
                 buddyList.OpenMessageWindowForBuddy(Accounts.PixelPal);
                 var tab = TabbedMessageForm.GetInstance().GetMessageWindow(Accounts.PixelPal);
 
@@ -99,6 +104,28 @@ namespace RetroInstantMessenger.Tests
 
                 Assert.False(input.PreProcessMessage(ref enter));
                 Assert.Equal("line one", input.Text);
+            });
+        }
+
+        [Fact]
+        public void TurningDarkModeOffInSetupGivesTheMenuItsLightLookBack()
+        {
+            Ui.Run(() =>
+            {
+                Accounts.FreshStart();
+                var buddyList = BuddyListForm.GetInstance();
+                buddyList.Show();
+                var menu = Ui.Find<MenuStrip>(buddyList, "menuStrip1");
+
+                foreach (bool dark in new[] { true, false })
+                {
+                    var setup = new SetupForm();
+                    setup.Show();
+                    Ui.Find<CheckBox>(setup, "darkModeCheckBox").Checked = dark;
+                    Ui.Find<Button>(setup, "saveButton").PerformClick();
+
+                    Assert.Equal(dark, menu.Renderer is DarkModeMenuRenderer);
+                }
             });
         }
 

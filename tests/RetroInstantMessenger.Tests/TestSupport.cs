@@ -129,6 +129,7 @@ namespace RetroInstantMessenger.Tests
             Settings.Default.AutoAwayMinutes = 15;
             Settings.Default.ChatHistoryMode = (int)ChatHistoryMode.Keep;
             Settings.Default.LastAwayMessage = "";
+            Settings.Default.DarkMode = false;
         }
 
         /// <summary>Signs on through the sign-on window, as a user does, and returns the buddy list.</summary>
