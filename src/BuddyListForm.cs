@@ -1148,9 +1148,9 @@ namespace RetroInstantMessenger
             else
             {
                 // Use the original separate window approach
-                // A window created here is registered, titled and shown before the message is
-                // appended, so its chat history is loaded first. An existing window is restored
-                // from minimized, shown if hidden and brought to the front.
+                // A window created here is registered and titled, and any window is shown (a hidden
+                // one again) before the message is appended, so a new window loads its chat history
+                // first. A minimized window is then restored and brought to the front.
                 if (!openMessageWindows.TryGetValue(from, out MessageWindowForm window) || window.IsDisposed)
                 {
                     window = new MessageWindowForm(from);
@@ -1160,9 +1160,8 @@ namespace RetroInstantMessenger
                     // Check online status and update the title accordingly
                     bool isOnline = IsBuddyOnline(from);
                     window.Text = $"{from} - {(isOnline ? "Online" : "Offline")}";
-
-                    window.Show();
                 }
+                window.Show();
 
                 // Append message to the window
                 window.AppendMessage(from, message, false);
@@ -1172,7 +1171,6 @@ namespace RetroInstantMessenger
                 {
                     window.WindowState = FormWindowState.Normal;
                 }
-                window.Show();
                 window.BringToFront();
             }
 
