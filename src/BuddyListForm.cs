@@ -1253,7 +1253,7 @@ namespace RetroInstantMessenger
         /// LastAwayMessage setting is left as it is. Cancelling the dialog leaves the status
         /// unchanged.
         /// </summary>
-        private void goAwayToolStripMenuItem_Click_1(object sender, EventArgs e)
+        private void goAwayToolStripMenuItem_Click(object sender, EventArgs e)
         {
             if (isAway)
             {
@@ -1910,7 +1910,7 @@ namespace RetroInstantMessenger
             this.goAwayToolStripMenuItem.Name = "goAwayToolStripMenuItem";
             this.goAwayToolStripMenuItem.Size = new System.Drawing.Size(121, 22);
             this.goAwayToolStripMenuItem.Text = "Go Away";
-            this.goAwayToolStripMenuItem.Click += new System.EventHandler(this.goAwayToolStripMenuItem_Click_1);
+            this.goAwayToolStripMenuItem.Click += new System.EventHandler(this.goAwayToolStripMenuItem_Click);
             // 
             // showAwayNotificationToolStripMenuItem
             // 

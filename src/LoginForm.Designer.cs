@@ -88,7 +88,7 @@ namespace RetroInstantMessenger
             resources.ApplyResources(this.LoginPasswordField, "LoginPasswordField");
             this.LoginPasswordField.Name = "LoginPasswordField";
             this.LoginPasswordField.PasswordChar = '*';
-            this.LoginPasswordField.MaskInputRejected += new System.Windows.Forms.MaskInputRejectedEventHandler(this.MaskedTextBox2_MaskInputRejected);
+            this.LoginPasswordField.MaskInputRejected += new System.Windows.Forms.MaskInputRejectedEventHandler(this.LoginPasswordField_MaskInputRejected);
             // 
             // ScreenNameLink
             // 
@@ -111,7 +111,7 @@ namespace RetroInstantMessenger
             resources.ApplyResources(this.SavePasswordCheckBox, "SavePasswordCheckBox");
             this.SavePasswordCheckBox.Name = "SavePasswordCheckBox";
             this.SavePasswordCheckBox.UseVisualStyleBackColor = true;
-            this.SavePasswordCheckBox.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+            this.SavePasswordCheckBox.CheckedChanged += new System.EventHandler(this.SavePasswordCheckBox_CheckedChanged);
             // 
             // AutoLoginCheckBox
             // 
@@ -130,7 +130,7 @@ namespace RetroInstantMessenger
             // 
             resources.ApplyResources(this.ScreenNameLabel, "ScreenNameLabel");
             this.ScreenNameLabel.Name = "ScreenNameLabel";
-            this.ScreenNameLabel.Click += new System.EventHandler(this.Label1_Click);
+            this.ScreenNameLabel.Click += new System.EventHandler(this.ScreenNameLabel_Click);
             // 
             // PasswordLabel
             // 

@@ -104,7 +104,7 @@ namespace RetroInstantMessenger
         }
        
 
-        private void Label1_Click(object sender, EventArgs e)
+        private void ScreenNameLabel_Click(object sender, EventArgs e)
         {           
         }
 
@@ -144,10 +144,10 @@ namespace RetroInstantMessenger
         private void SetupButton_Click(object sender, EventArgs e)
         {
             // Open the setup form
-            using (var fileTransferForm = new SetupForm())
+            using (var setupForm = new SetupForm())
             {
                 // The dialog is modal to this form and is disposed when it closes.
-                fileTransferForm.ShowDialog(this);
+                setupForm.ShowDialog(this);
             }
         }
 
@@ -674,7 +674,7 @@ namespace RetroInstantMessenger
             SavePasswordCheckBox.Checked = !string.IsNullOrEmpty(LoginPasswordField.Text);
         }
 
-        private void MaskedTextBox2_MaskInputRejected(object sender, MaskInputRejectedEventArgs e)
+        private void LoginPasswordField_MaskInputRejected(object sender, MaskInputRejectedEventArgs e)
         {
 
         }
@@ -695,7 +695,7 @@ namespace RetroInstantMessenger
             }
         }
 
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void SavePasswordCheckBox_CheckedChanged(object sender, EventArgs e)
         {
 
         }
