@@ -836,7 +836,7 @@ namespace RetroInstantMessenger
     private void inputTextBox_KeyPress(object sender, KeyPressEventArgs e)
     {
       // Blocks the original ControlChars.BACK sound
-      if ((e.KeyChar == (char)(int)Keys.Back) && (Control.ModifierKeys == Keys.Control))
+      if ((e.KeyChar == (char)Keys.Back) && (Control.ModifierKeys == Keys.Control))
       {
         e.Handled = true;
       }
